@@ -1,0 +1,58 @@
+using System;
+using System.Security.Permissions;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Security;
+
+namespace Beltaza.MeetingRooms.FeatureReceivers
+{
+    public class MeetingRoomsFeatureReceiver : SPFeatureReceiver
+    {
+        /// <summary>
+        /// Expects a site-scoped feature; the content type is looked up on the root web by fixed
+        /// id, so it must already be provisioned.
+        /// </summary>
+        public override void FeatureActivated(SPFeatureReceiverProperties properties)
+        {
+            // Disposing the feature parent SPSite here ends this receiver's use of it; nothing
+            // after this block may touch it.
+            using (SPSite site = properties.Feature.Parent as SPSite)
+            {
+                SPWeb web = site.RootWeb;
+                SPContentType meetingRoomContentType = web.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];
+
+                // Each activation adds new receiver definitions; activating again without removal
+                // registers the receiver twice per event.
+                AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemUpdating,
+                    typeof(EventReceivers.MeetingRoomsItemEventReceiver));
+
+                AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemAdding,
+                    typeof(EventReceivers.MeetingRoomsItemEventReceiver));
+
+                // Passing true pushes the receiver registrations down to lists that use this
+                // content type.
+                meetingRoomContentType.Update(true);
+            }
+        }
+        private void AddItemEventReceiver(SPContentType contentType, SPEventReceiverType eventType, Type eventAssemblyType)
+        {
+            SPEventReceiverDefinition definition = contentType.EventReceivers.Add();
+            definition.Assembly = eventAssemblyType.Assembly.FullName;
+            definition.Class = eventAssemblyType.FullName;
+            definition.Name = string.Format("Meeting Rooms {0} Event", eventType.ToString());
+            definition.Type = eventType;
+            // All registrations share sequence number 1000, which orders them relative to other
+            // receivers on the same event.
+            definition.SequenceNumber = 1000;
+            definition.Update();
+        }
+        public override void FeatureDeactivating(SPFeatureReceiverProperties properties)
+        {
+        }
+        public override void FeatureInstalled(SPFeatureReceiverProperties properties)
+        {
+        }
+        public override void FeatureUninstalling(SPFeatureReceiverProperties properties)
+        {
+        }
+    }
+}
