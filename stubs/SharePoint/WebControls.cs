@@ -168,6 +168,7 @@ namespace Microsoft.SharePoint.WebControls
         protected override void CreateChildControls()
         {
             box.ID = "Value";
+            box.ReadOnly = SPContext.Current.FormContext.FormMode == SPControlMode.Display;
             if (SPContext.Current.List.ContentType.Fields.Any(f => f.InternalName == FieldName && f.TypeAsString == "Note")) box.TextMode = TextBoxMode.MultiLine;
             Controls.Add(box);
         }

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="Beltaza.MeetingRooms.Controls.JavascriptDelegateControl, Beltaza.MeetingRooms" %>
