@@ -46,7 +46,7 @@ namespace Beltaza.MeetingRooms.Tests
             Assert.All(Chart(user).MeetingRooms, r => Assert.Empty(r.values));
 
             user.Submit("__EVENTTARGET=currentDate$Date", "currentDate$Date", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
-            Book(new Browser("admin"), "Room%20B", "Interview", 14, 15);
+            Book(new Browser("admin"), "Room%20B", "Interview", 13, 14);
             user.Submit("refreshButton.x");
             Assert.Equal(2, Chart(user).MeetingRooms[1].values.Count);
         }
