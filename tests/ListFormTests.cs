@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xunit;
 
 namespace Beltaza.MeetingRooms.Tests
@@ -13,7 +14,7 @@ namespace Beltaza.MeetingRooms.Tests
         public void NewFormOpenedFromTheDayViewPresetsTheReservationDates()
         {
             Browser user = new Browser("user");
-            user.Open("/Lists/Room%20A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(1).ToShortDateString());
+            user.Open("/Lists/Room%20A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
             user.Open(user.Link("11:00"));
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvto$Value"));
@@ -27,7 +28,7 @@ namespace Beltaza.MeetingRooms.Tests
         public void SavedReservationIsShownByTheViewAndEditsAreChecked()
         {
             string day = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd");
-            string view = "/Lists/Room%20A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(2).ToShortDateString();
+            string view = "/Lists/Room%20A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(2).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             Browser user = new Browser("user");
             user.Open("/Lists/Room%20A/NewForm.aspx");
             user.Submit("SaveButton", "ItemTitle$Value", "Too early", "BeltazaMeetingRoomsRsvfrom$Value", day + " 09:00", "BeltazaMeetingRoomsRsvto$Value", day + " 10:30");

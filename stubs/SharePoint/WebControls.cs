@@ -58,6 +58,7 @@ namespace Microsoft.SharePoint.WebControls
         {
             date.ID = "Date";
             time.ID = "Time";
+            time.Attributes["placeholder"] = "HH:mm";
             date.TextChanged += Changed;
             time.TextChanged += Changed;
             Controls.Add(date);
