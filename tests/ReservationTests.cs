@@ -62,7 +62,7 @@ namespace Beltaza.MeetingRooms.Tests
             SPListItem stored = Save(room.Items.Add(), 1, 10, 1, 11);
 
             Assert.Equal(Trial, Refusal(room.Items.GetItemById(stored.ID), 1, 14, 1, 16));
-            Assert.Equal(1, room.Items.Count);
+            Assert.Single(room.Items);
         }
 
         [Theory]
@@ -89,7 +89,7 @@ namespace Beltaza.MeetingRooms.Tests
             SPList bossRoom = NewRoom("boss");
             StoreSettings(bossRoom, 11, 14, 3, "boss");
             Save(bossRoom.Items.Add(), 5, 11, 5, 12);
-            Assert.Equal(1, bossRoom.Items.Count);
+            Assert.Single(bossRoom.Items);
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace Beltaza.MeetingRooms.Tests
             Save(room.Items.Add(), 1, 11, 1, 12);
             Assert.Equal(Overlap, Refusal(room.Items.Add(), 1, 10, 1, 13));
             Save(room.Items.Add(), 1, 12, 1, 13);
-            Assert.Equal(2, room.Items.Count);
+            Assert.Equal(2, room.Items.Count());
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Microsoft.SharePoint
 {
-    public class SPListCollection : IEnumerable<SPList>
+    public class SPListCollection
     {
         private readonly List<SPList> lists = new List<SPList>();
         private readonly SPWeb web;
@@ -31,9 +31,6 @@ namespace Microsoft.SharePoint
             lists.Add(list);
             return list.ID;
         }
-
-        public IEnumerator<SPList> GetEnumerator() { return lists.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class SPList
@@ -81,8 +78,6 @@ namespace Microsoft.SharePoint
         private readonly SPList list;
 
         internal SPListItemCollection(SPList list) { this.list = list; }
-
-        public int Count { get { return list.Stored.Count; } }
 
         public SPListItem Add() { return new SPListItem(list, 0, new Hashtable()); }
 
@@ -161,22 +156,20 @@ namespace Microsoft.SharePoint
     {
         private readonly List<SPContentType> children = new List<SPContentType>();
 
-        internal SPContentType(SPContentTypeId id, string name)
+        internal SPContentType(SPContentTypeId id)
         {
             Id = id;
-            Name = name;
             Fields = new List<SPField>();
             EventReceivers = new SPEventReceiverDefinitionCollection();
         }
 
         public SPContentTypeId Id { get; private set; }
-        public string Name { get; private set; }
         public List<SPField> Fields { get; private set; }
         public SPEventReceiverDefinitionCollection EventReceivers { get; private set; }
 
         internal SPContentType CreateChild()
         {
-            SPContentType child = new SPContentType(Id, Name);
+            SPContentType child = new SPContentType(Id);
             child.Fields.AddRange(Fields);
             child.EventReceivers.AddRange(EventReceivers);
             children.Add(child);

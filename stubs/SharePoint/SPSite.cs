@@ -92,14 +92,12 @@ namespace Microsoft.SharePoint
     {
         public Guid Id { get; internal set; }
         public string InternalName { get; internal set; }
-        public string Title { get; internal set; }
         public string TypeAsString { get; internal set; }
     }
 
     public class SPListTemplate
     {
         public string Name { get; internal set; }
-        public string Title { get; internal set; }
         public Guid FeatureId { get; internal set; }
         internal SPContentType ContentType;
     }
@@ -154,11 +152,11 @@ namespace Microsoft.SharePoint
             foreach (XElement field in elements.Where(e => e.Name == ns + "Field"))
             {
                 Guid id = new Guid((string)field.Attribute("ID"));
-                web.Fields[id] = new SPField { Id = id, InternalName = (string)field.Attribute("Name"), Title = Localize(field, "DisplayName"), TypeAsString = (string)field.Attribute("Type") };
+                web.Fields[id] = new SPField { Id = id, InternalName = (string)field.Attribute("Name"), TypeAsString = (string)field.Attribute("Type") };
             }
             foreach (XElement ct in elements.Where(e => e.Name == ns + "ContentType"))
             {
-                SPContentType contentType = new SPContentType(new SPContentTypeId((string)ct.Attribute("ID")), Localize(ct, "Name"));
+                SPContentType contentType = new SPContentType(new SPContentTypeId((string)ct.Attribute("ID")));
                 foreach (XElement fieldRef in ct.Descendants(ns + "FieldRef"))
                     contentType.Fields.Add(web.Fields[new Guid((string)fieldRef.Attribute("ID"))]);
                 web.ContentTypes.Add(contentType);
@@ -167,7 +165,7 @@ namespace Microsoft.SharePoint
             {
                 string name = (string)template.Attribute("Name");
                 XElement ctRef = XElement.Load(Path.Combine(folder, name, "schema.xml")).Descendants(ns + "ContentTypeRef").First();
-                web.ListTemplates.Add(new SPListTemplate { Name = name, Title = Localize(template, "DisplayName"), FeatureId = featureId, ContentType = web.ContentTypes[new SPContentTypeId((string)ctRef.Attribute("ID"))] });
+                web.ListTemplates.Add(new SPListTemplate { Name = name, FeatureId = featureId, ContentType = web.ContentTypes[new SPContentTypeId((string)ctRef.Attribute("ID"))] });
             }
 
             SPFeature activated = new SPFeature { Id = featureId, Parent = site, Elements = elements.ToArray() };
@@ -179,11 +177,6 @@ namespace Microsoft.SharePoint
                 receiver.FeatureActivated(new SPFeatureReceiverProperties { Feature = activated });
             }
             return activated;
-        }
-
-        private string Localize(XElement element, string attribute)
-        {
-            return SPUtility.GetLocalizedString((string)element.Attribute(attribute), null, site.RootWeb.Language);
         }
 
         /// <summary>The elements of the active features with this name, e.g. "CustomAction" or "Control".</summary>
