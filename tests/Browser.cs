@@ -41,7 +41,7 @@ namespace Beltaza.MeetingRooms.Tests
             foreach (Match area in Regex.Matches(Html, "<textarea [^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
                 form[area.Groups[1].Value] = HttpUtility.HtmlDecode(area.Groups[2].Value).TrimStart('\r', '\n');
             for (int i = 0; i < values.Length; i += 2) form[Name(values[i])] = values[i + 1];
-            if (button.EndsWith(".x")) { form[Name(button.Substring(0, button.Length - 2)) + ".x"] = "1"; form[Name(button.Substring(0, button.Length - 2)) + ".y"] = "1"; }
+            if (button.EndsWith(".x")) { string image = Name(button.Substring(0, button.Length - 2)); form[image + ".x"] = form[image + ".y"] = "1"; }
             else if (button.StartsWith("__EVENTTARGET=")) form["__EVENTTARGET"] = Name(button.Substring(14));
             else form[Name(button)] = "x";
             string action = HttpUtility.HtmlDecode(Attribute(Regex.Match(Html, "<form [^>]*>").Value, "action"));

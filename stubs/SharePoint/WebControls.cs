@@ -141,13 +141,10 @@ namespace Microsoft.SharePoint.WebControls
 
         public string FieldName { get; set; }
 
-        private bool IsDate
+        /// <summary>The field's type in the context's list, e.g. "DateTime" or "Note"; null for Title.</summary>
+        private string FieldType
         {
-            get
-            {
-                SPList list = SPContext.Current.List;
-                return list.ContentType.Fields.Any(f => f.InternalName == FieldName && f.TypeAsString == "DateTime");
-            }
+            get { return SPContext.Current.List.ContentType.Fields.Where(f => f.InternalName == FieldName).Select(f => f.TypeAsString).FirstOrDefault(); }
         }
 
         public object Value
@@ -155,7 +152,7 @@ namespace Microsoft.SharePoint.WebControls
             get
             {
                 EnsureChildControls();
-                if (!IsDate) return box.Text;
+                if (FieldType != "DateTime") return box.Text;
                 DateTime value;
                 return DateTime.TryParse(box.Text, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? (object)value : null;
             }
@@ -170,7 +167,7 @@ namespace Microsoft.SharePoint.WebControls
         {
             box.ID = "Value";
             box.ReadOnly = SPContext.Current.FormContext.FormMode == SPControlMode.Display;
-            if (SPContext.Current.List.ContentType.Fields.Any(f => f.InternalName == FieldName && f.TypeAsString == "Note")) box.TextMode = TextBoxMode.MultiLine;
+            if (FieldType == "Note") box.TextMode = TextBoxMode.MultiLine;
             Controls.Add(box);
         }
 
