@@ -12,9 +12,8 @@ namespace Beltaza.MeetingRooms.FeatureReceivers
         /// </summary>
         public override void FeatureActivated(SPFeatureReceiverProperties properties)
         {
-            // Disposing the feature parent SPSite here ends this receiver's use of it; nothing
-            // after this block may touch it.
-            using (SPSite site = properties.Feature.Parent as SPSite)
+            // The feature parent SPSite belongs to the feature framework, which disposes it.
+            SPSite site = properties.Feature.Parent as SPSite;
             {
                 SPWeb web = site.RootWeb;
                 SPContentType meetingRoomContentType = web.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];

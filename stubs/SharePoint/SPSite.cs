@@ -24,13 +24,18 @@ namespace Microsoft.SharePoint
         {
             Url = url.TrimEnd('/');
             UserLogin = userLogin;
-            RootWeb = new SPWeb(this);
+            rootWeb = new SPWeb(this);
             Features = new SPFeatureCollection(this);
         }
 
         public string Url { get; private set; }
         public string UserLogin { get; private set; }
-        public SPWeb RootWeb { get; private set; }
+        private readonly SPWeb rootWeb;
+        private bool disposed;
+        public SPWeb RootWeb
+        {
+            get { if (disposed) throw new ObjectDisposedException("SPSite"); return rootWeb; }
+        }
         public SPFeatureCollection Features { get; private set; }
 
         public string MakeFullUrl(string serverRelativeUrl)
@@ -38,8 +43,8 @@ namespace Microsoft.SharePoint
             return Url + serverRelativeUrl;
         }
 
-        // The object model's data lives as long as the site; disposing a handle frees nothing here.
-        public void Dispose() { }
+        // A disposed site is closed: its root web can no longer be reached through it.
+        public void Dispose() { disposed = true; }
     }
 
     public class SPUser
