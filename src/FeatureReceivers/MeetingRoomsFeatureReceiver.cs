@@ -18,8 +18,7 @@ namespace Beltaza.MeetingRooms.FeatureReceivers
                 SPWeb web = site.RootWeb;
                 SPContentType meetingRoomContentType = web.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];
 
-                // Each activation adds new receiver definitions; activating again without removal
-                // registers the receiver twice per event.
+                // Each activation adds new receiver definitions; deactivation removes them.
                 AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemUpdating,
                     typeof(EventReceivers.MeetingRoomsItemEventReceiver));
 
@@ -45,6 +44,13 @@ namespace Beltaza.MeetingRooms.FeatureReceivers
         }
         public override void FeatureDeactivating(SPFeatureReceiverProperties properties)
         {
+            SPContentType meetingRoomContentType = (properties.Feature.Parent as SPSite).RootWeb.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];
+            for (int i = meetingRoomContentType.EventReceivers.Count - 1; i >= 0; i--)
+            {
+                if (meetingRoomContentType.EventReceivers[i].Class == typeof(EventReceivers.MeetingRoomsItemEventReceiver).FullName)
+                    meetingRoomContentType.EventReceivers[i].Delete();
+            }
+            meetingRoomContentType.Update(true);
         }
         public override void FeatureInstalled(SPFeatureReceiverProperties properties)
         {

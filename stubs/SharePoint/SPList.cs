@@ -223,6 +223,11 @@ namespace Microsoft.SharePoint
         {
             if (!owner.Contains(this)) owner.Add(this);
         }
+
+        public void Delete()
+        {
+            owner.Remove(this);
+        }
     }
 
     public class SPItemEventProperties
