@@ -19,6 +19,9 @@ namespace Beltaza.MeetingRooms.Tests
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvto$Value"));
 
+            user.Open("/Lists/Room%20A/NewForm.aspx?CalendarTime=12:00&Source=" + Uri.EscapeDataString("/Lists/Room A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
+            Assert.Equal(Tomorrow + " 12:00", user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
+
             user.Open("/Lists/Room%20A/NewForm.aspx");
             Assert.Null(user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
             Assert.Null(user.Value("BeltazaMeetingRoomsRsvto$Value"));

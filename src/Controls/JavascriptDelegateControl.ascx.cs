@@ -22,8 +22,8 @@ namespace Beltaza.MeetingRooms.Controls
             if (SPContext.Current.List.TemplateFeatureId != new Guid("{BAED78D4-AF28-4a6b-B252-F8332F9FD087}") || SPContext.Current.FormContext.FormMode != SPControlMode.New) return;
 
             if (Page.Request.QueryString["Source"] == null) return;
-            // Throws if Source is not an absolute URI.
-            Uri sourceUri = new Uri(Page.Request.QueryString["Source"]);
+            // A server-relative Source is resolved against this request's URL.
+            Uri sourceUri = new Uri(Page.Request.Url, Page.Request.QueryString["Source"]);
             string dateString = HttpUtility.ParseQueryString(sourceUri.Query).Get("CalendarDate");
             if (dateString == null) return;
             DateTime result;
