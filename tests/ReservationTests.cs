@@ -85,6 +85,7 @@ namespace Beltaza.MeetingRooms.Tests
             Assert.Equal("Valid reservation intervals: 11:00 - 14:00.", Refusal(room.Items.Add(), 1, 10, 1, 11));
             Assert.Equal(string.Format("You can book on this date for the {0}.", DateTime.Today.AddDays(3)), Refusal(room.Items.Add(), 5, 11, 5, 12));
             Save(room.Items.Add(), 2, 11, 2, 12);
+            Save(room.Items.Add(), 3, 11, 3, 12);
 
             SPList bossRoom = NewRoom("boss");
             StoreSettings(bossRoom, 11, 14, 3, "boss");

@@ -114,9 +114,9 @@ namespace Beltaza.MeetingRooms.EventReceivers
                         }
 
                         // Admin users bypass only the advance limit, not hours or overlap. E.g.
-                        // limit 5 days on 1 Jan: a start after 6 Jan 00:00 is rejected, so 6 Jan
-                        // 09:00 fails.
-                        if (!isAdministrativeUser && settingsModel.NextAvailablePeriodInDays != null && DateTime.Today.AddDays(settingsModel.NextAvailablePeriodInDays.Value) < rsvFrom)
+                        // limit 5 days on 1 Jan: a start on 6 Jan is allowed, one on 7 Jan is
+                        // rejected.
+                        if (!isAdministrativeUser && settingsModel.NextAvailablePeriodInDays != null && DateTime.Today.AddDays(settingsModel.NextAvailablePeriodInDays.Value) < rsvFromDate)
                         {
                             properties.Cancel = true;
                             properties.ErrorMessage = string.Format(Utility.MeetingRoomsHelper.GetLocalizedString("MeetingRooms_EventReceiver_Error_MaxDayPassed", web), DateTime.Today.AddDays(settingsModel.NextAvailablePeriodInDays.Value).Date);
