@@ -146,12 +146,9 @@ namespace Beltaza.MeetingRooms.Controls
                         if (settings.StartingReservationHour != DateTime.MinValue && settings.StartingReservationHour.Hour < gantt.StartingHour)
                             gantt.StartingHour = settings.StartingReservationHour.Hour;
 
-                        // A room with no start hour set resets the start to 23, which discards any
-                        // earlier room's lower start; meetings read afterwards can still lower it
-                        // again.
-                        if (settings.StartingReservationHour == DateTime.MinValue)
-                            gantt.StartingHour = 23;
-                        else if (settings.EndingReservationHour.Hour > gantt.EndingHour)
+                        // A room with no start hour set keeps the shared start hour; its end hour
+                        // still counts.
+                        if (settings.EndingReservationHour.Hour > gantt.EndingHour)
                             gantt.EndingHour = settings.EndingReservationHour.Hour;
                     }
 
