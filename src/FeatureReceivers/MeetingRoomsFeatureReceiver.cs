@@ -14,27 +14,25 @@ namespace Beltaza.MeetingRooms.FeatureReceivers
         {
             // The feature parent SPSite belongs to the feature framework, which disposes it.
             SPSite site = properties.Feature.Parent as SPSite;
-            {
-                SPWeb web = site.RootWeb;
-                SPContentType meetingRoomContentType = web.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];
+            SPWeb web = site.RootWeb;
+            SPContentType meetingRoomContentType = web.ContentTypes[new SPContentTypeId("0x01008C77DC3F22AC49e1B90019C6B1628375")];
 
-                // Each activation adds new receiver definitions; deactivation removes them.
-                AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemUpdating,
-                    typeof(EventReceivers.MeetingRoomsItemEventReceiver));
+            // Each activation adds new receiver definitions; deactivation removes them.
+            AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemUpdating,
+                typeof(EventReceivers.MeetingRoomsItemEventReceiver));
 
-                AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemAdding,
-                    typeof(EventReceivers.MeetingRoomsItemEventReceiver));
+            AddItemEventReceiver(meetingRoomContentType, SPEventReceiverType.ItemAdding,
+                typeof(EventReceivers.MeetingRoomsItemEventReceiver));
 
-                // Passing true pushes the receiver registrations down to lists that use this
-                // content type.
-                meetingRoomContentType.Update(true);
-            }
+            // Passing true pushes the receiver registrations down to lists that use this
+            // content type.
+            meetingRoomContentType.Update(true);
         }
-        private void AddItemEventReceiver(SPContentType contentType, SPEventReceiverType eventType, Type eventAssemblyType)
+        private void AddItemEventReceiver(SPContentType contentType, SPEventReceiverType eventType, Type eventReceiverType)
         {
             SPEventReceiverDefinition definition = contentType.EventReceivers.Add();
-            definition.Assembly = eventAssemblyType.Assembly.FullName;
-            definition.Class = eventAssemblyType.FullName;
+            definition.Assembly = eventReceiverType.Assembly.FullName;
+            definition.Class = eventReceiverType.FullName;
             definition.Name = string.Format("Meeting Rooms {0} Event", eventType.ToString());
             definition.Type = eventType;
             // All registrations share sequence number 1000, which orders them relative to other
