@@ -98,9 +98,9 @@ namespace Beltaza.MeetingRooms.Controls
 
             // Room titles are looked up by list title in the current web; a title that cannot be
             // read is skipped by the catch below.
-            string[] mts = this.MeetingRooms.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] meetingRoomTitles = this.MeetingRooms.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             
-            if (mts == null || mts.Length == 0) return;
+            if (meetingRoomTitles == null || meetingRoomTitles.Length == 0) return;
 
             string defaultColor = "#CCCCCC";
             string[] colors = null;
@@ -114,9 +114,9 @@ namespace Beltaza.MeetingRooms.Controls
             // narrows them; 23 and 0 also mean "nothing found" to the padding step at the end.
             GanttModel gantt = new GanttModel() { EndingHour = 0, StartingHour = 23 };    // actual date min / max (for client script optimization)
 
-            for (int i = 0; i < mts.Length; i++)
+            for (int i = 0; i < meetingRoomTitles.Length; i++)
             {
-                string mtTitle = mts[i];
+                string meetingRoomTitle = meetingRoomTitles[i];
                 string strColor = defaultColor;
 
                 #region check color
@@ -136,7 +136,7 @@ namespace Beltaza.MeetingRooms.Controls
                 try
                 {
                     // actual meeting room
-                    SPList list = currentWeb.Lists[mtTitle];
+                    SPList list = currentWeb.Lists[meetingRoomTitle];
 
                     SettingsModel settings = MeetingRoomsHelper.GetMeetingRoomSettingsFromList(list);
                     if (settings != null)
@@ -164,8 +164,7 @@ namespace Beltaza.MeetingRooms.Controls
                     // path can be added to the list folder.
                     string listUrl = list.DefaultViewUrl.Substring(0, list.DefaultViewUrl.LastIndexOf("/"));
 
-                    var items = list.Items;
-                    foreach (SPListItem item in items)
+                    foreach (SPListItem item in list.Items)
                     {
                         //  PeriodDate filter
                         DateTime day = Convert.ToDateTime(item[new Guid("{421BE06E-8C77-4a37-AEAD-8E7876CF958C}")]);
@@ -181,8 +180,8 @@ namespace Beltaza.MeetingRooms.Controls
                             url = listUrl + "/DispForm.aspx?ID=" + item.ID,
                             customClass = strColor,
                             label = item.Title,
-                            from = "/Date(" + new TimeSpan((new DateTime(day.Year, day.Month, day.Day, day.Hour, day.Minute, 0) - new DateTime(1970, 1, 1)).Ticks).TotalMilliseconds + " )/",
-                            to = "/Date(" + new TimeSpan((new DateTime(end.Year, end.Month, end.Day, end.Hour, end.Minute, 0) - new DateTime(1970, 1, 1)).Ticks).TotalMilliseconds + ")/",
+                            from = "/Date(" + (new DateTime(day.Year, day.Month, day.Day, day.Hour, day.Minute, 0) - new DateTime(1970, 1, 1)).TotalMilliseconds + " )/",
+                            to = "/Date(" + (new DateTime(end.Year, end.Month, end.Day, end.Hour, end.Minute, 0) - new DateTime(1970, 1, 1)).TotalMilliseconds + ")/",
                         };
                         
                         meetingRoom.values.Add(meeting);
