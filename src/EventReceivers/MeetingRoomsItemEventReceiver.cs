@@ -140,7 +140,7 @@ namespace Beltaza.MeetingRooms.EventReceivers
                             if (rsvFrom < itemRsvTo && itemRsvFrom < rsvTo)
                             {
                                 properties.Cancel = true;
-                                properties.ErrorMessage = string.Format(Utility.MeetingRoomsHelper.GetLocalizedString("MeetingRooms_EventReceiver_Error_OverlappingReservation", web));
+                                properties.ErrorMessage = Utility.MeetingRoomsHelper.GetLocalizedString("MeetingRooms_EventReceiver_Error_OverlappingReservation", web);
                                 return;
                             }
                         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Microsoft.SharePoint.WebControls;
-using Beltaza.MeetingRooms.Model;
 
 namespace Beltaza.MeetingRooms.Model
 {
