@@ -13,13 +13,14 @@ namespace Beltaza.MeetingRooms.Tests
         [Fact]
         public void NewFormOpenedFromTheDayViewPresetsTheReservationDates()
         {
+            string calendarDate = DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             Browser user = new Browser("user");
-            user.Open("/Lists/Room%20A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
+            user.Open("/Lists/Room%20A/AllItems.aspx?CalendarDate=" + calendarDate);
             user.Open(user.Link("11:00"));
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
             Assert.Equal(Tomorrow + " 11:00", user.Value("BeltazaMeetingRoomsRsvto$Value"));
 
-            user.Open("/Lists/Room%20A/NewForm.aspx?CalendarTime=12:00&Source=" + Uri.EscapeDataString("/Lists/Room A/AllItems.aspx?CalendarDate=" + DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
+            user.Open("/Lists/Room%20A/NewForm.aspx?CalendarTime=12:00&Source=" + Uri.EscapeDataString("/Lists/Room A/AllItems.aspx?CalendarDate=" + calendarDate));
             Assert.Equal(Tomorrow + " 12:00", user.Value("BeltazaMeetingRoomsRsvfrom$Value"));
 
             user.Open("/Lists/Room%20A/NewForm.aspx");
